@@ -135,3 +135,9 @@ public class Plugin : BaseUnityPlugin
         Config.Save();
     }
 }
+
+public enum Toggle
+{
+    On,
+    Off
+}

@@ -263,9 +263,7 @@ public static class SetupPrefabs
         }
         
         Collector component = _collectorBundle.LoadAsset<GameObject>("BMC_CloudberryCollector").GetComponent<Collector>();
-        // This piece uses the blueberry name key, so its hover text reads the same as the
-        // blueberry collector's.
-        component.m_name = "$bmc_blueberry_collector";
+        component.m_name = "$bmc_cloudberry_collector";
         component.m_spawnPoint = Utils.FindChild(component.gameObject.transform, "spawnpoint", Utils.IterativeSearchType.DepthFirst);
         component.m_workingEffect = Utils.FindChild(component.gameObject.transform, "working", Utils.IterativeSearchType.DepthFirst).gameObject;
         component.m_secPerUnit = Plugin._secPerUnit.Value;
