@@ -270,13 +270,7 @@ public class Skills
 
     public class Skill
     {
-        public SkillDef m_info = new();
         public float m_accumulator;
-    }
-
-    public class SkillDef
-    {
-        public SkillType m_skill;
     }
 
     public Dictionary<SkillType, Skill> m_skillData = new();
@@ -286,7 +280,7 @@ public class Skills
     {
         if (!m_skillData.TryGetValue(skillType, out Skill skill))
         {
-            m_skillData[skillType] = skill = new Skill { m_info = { m_skill = skillType } };
+            m_skillData[skillType] = skill = new Skill();
         }
 
         skill.m_accumulator += factor;

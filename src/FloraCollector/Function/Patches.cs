@@ -61,9 +61,8 @@ public class Patches
             return;
         }
 
-        // The skill key is the absolute value of the stable hash of "Foraging". Without that skill
-        // entry, skill is null and the next line throws.
-        character.GetSkills().m_skillData.TryGetValue((Skills.SkillType)Mathf.Abs("Foraging".GetStableHashCode()), out Skills.Skill skill);
-        character.RaiseSkill(skill.m_info.m_skill, Plugin._expAmount.Value);
+        // The skill key is the absolute value of the stable hash of "Foraging"; it is raised by its
+        // type, so a player who has never gained the skill gets it too.
+        character.RaiseSkill((Skills.SkillType)Mathf.Abs("Foraging".GetStableHashCode()), Plugin._expAmount.Value);
     }
 }
