@@ -7,7 +7,7 @@ using static FloraCollector.Tests.WorldFixture;
 namespace FloraCollector.Tests;
 
 [Collection("World")]
-public class CollectorTests(WorldFixture world)
+public class CollectorTests
 {
     private const float c_day = 86400f;
 
