@@ -64,6 +64,8 @@ public class CollectorTests
         ItemDrop[] drops = DropsNear(spawn);
         Assert.Equal(4, drops.Length);
         Assert.All(drops, drop => Assert.Equal("Blueberries(Clone)", drop.gameObject.name));
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<GameObject>()
+            .Count(effect => effect.name.EndsWith("_pickable_pick(Clone)") && Vector3.Distance(effect.transform.position, spawn) == 0f));
         Assert.Equal(0, collector.GetLevel());
         Assert.True(collector.m_workingEffect.activeSelf);
         Assert.False(collector.Interact(player, false, false));
