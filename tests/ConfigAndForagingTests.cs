@@ -47,7 +47,7 @@ public class ConfigAndForagingTests(WorldFixture world)
     }
 
     [Fact]
-    public void OnlyAFullExtractionRaisesForaging()
+    public void OnlyAFullExtractionThatTakesPlaceRaisesForaging()
     {
         Humanoid player = new GameObject("Player").AddComponent<Humanoid>();
         Collector partial = Place("BMC_MushroomYellowCollector", 700f);
@@ -57,6 +57,13 @@ public class ConfigAndForagingTests(WorldFixture world)
 
         Collector full = Place("BMC_MushroomYellowCollector", 800f);
         Wait(full, 86400);
+        Assert.False(full.Interact(player, true, false));
+        GameObject ward = new("guard_stone");
+        ward.transform.position = full.transform.position;
+        ward.AddComponent<PrivateArea>();
+        Assert.True(full.Interact(player, false, false));
+        UnityEngine.Object.Destroy(ward);
+        Assert.Empty(player.GetSkills().m_skillData);
         Assert.True(full.Interact(player, false, false));
         Skills.SkillType foraging = (Skills.SkillType)Mathf.Abs("Foraging".GetStableHashCode());
         Assert.Equal(Plugin._expAmount.Value, player.GetSkills().m_skillData[foraging].m_accumulator);

@@ -47,16 +47,16 @@ public class Patches
 
     [HarmonyPatch(typeof(Collector), nameof(Collector.Interact))]
     [HarmonyPrefix]
-    private static void Interact_Prefix(ref Collector __instance, Humanoid character)
+    private static void Interact_Prefix(ref Collector __instance, Humanoid character, bool repeat)
     {
         if (!Plugin._hasForagingMod)
         {
             return;
         }
         
-        // Experience is given only when the collector is at full capacity, and the check runs
-        // before the extraction empties it.
-        if (__instance.GetLevel() < Plugin._maxProduct.Value)
+        // Experience is given only when the collector is at full capacity and the extraction takes
+        // place (no held key, ward access); the check runs before the extraction empties it.
+        if (repeat || !PrivateArea.CheckAccess(__instance.transform.position, 0f, false, false) || __instance.GetLevel() < Plugin._maxProduct.Value)
         {
             return;
         }

@@ -214,7 +214,7 @@ namespace FloraCollector.Function
         {
             Helper.AddGameObject(_zNetScene, PrefabsSetup._cloudberryCollector);
             var collectorCloudberry = PrefabsSetup._cloudberryCollector.GetComponent<Collector>();
-            collectorCloudberry.m_name = "$bmc_blueberry_collector";
+            collectorCloudberry.m_name = "$bmc_cloudberry_collector";
             collectorCloudberry.m_spawnPoint = Utils.FindChild(PrefabsSetup._cloudberryCollector.transform, "spawnpoint");
             collectorCloudberry.m_workingEffect = Utils.FindChild(PrefabsSetup._cloudberryCollector.transform, "working").gameObject;
             collectorCloudberry.m_secPerUnit = Plugin._secPerUnit.Value;
