@@ -102,12 +102,4 @@ public class CollectorTests
         return UnityEngine.Object.FindObjectsOfType<ItemDrop>()
             .Where(drop => Vector3.Distance(drop.transform.position, spawn) < 1f).ToArray();
     }
-
-    private static GameObject PlaceWard(Collector collector)
-    {
-        GameObject ward = new("guard_stone");
-        ward.transform.position = collector.transform.position;
-        ward.AddComponent<PrivateArea>();
-        return ward;
-    }
 }

@@ -58,9 +58,7 @@ public class ConfigAndForagingTests(WorldFixture world)
         Collector full = Place("BMC_MushroomYellowCollector", 800f);
         Wait(full, 86400);
         Assert.False(full.Interact(player, true, false));
-        GameObject ward = new("guard_stone");
-        ward.transform.position = full.transform.position;
-        ward.AddComponent<PrivateArea>();
+        GameObject ward = PlaceWard(full);
         Assert.True(full.Interact(player, false, false));
         UnityEngine.Object.Destroy(ward);
         Assert.Empty(player.GetSkills().m_skillData);

@@ -33,6 +33,15 @@ public class WorldFixture
         return UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab(prefabName), new Vector3(x, 0f, 0f), Quaternion.identity).GetComponent<Collector>();
     }
 
+    /// <summary>Places a ward that does not permit the player over the collector.</summary>
+    public static GameObject PlaceWard(Collector collector)
+    {
+        GameObject ward = new("guard_stone");
+        ward.transform.position = collector.transform.position;
+        ward.AddComponent<PrivateArea>();
+        return ward;
+    }
+
     /// <summary>Moves the game clock, then ticks the collector as the engine does.</summary>
     public static void Wait(Collector collector, double seconds)
     {
