@@ -14,7 +14,7 @@ public class Patches
     [HarmonyPatch(typeof(ZNetScene), "Awake")]
     static void Awake_Postfix(ZNetScene __instance)
     {
-        SetupPrefabs.SetCloudberry(__instance);
+        SetupPrefabs.SetCloudberryCollector(__instance);
         SetupPrefabs.SetBlueberryCollector(__instance);
         SetupPrefabs.SetMushroomCollector(__instance);
         SetupPrefabs.SetRaspberryCollector(__instance);

@@ -36,20 +36,20 @@ public static class SetupPrefabs
             raspberryPiece.Prefab.AddComponent<Collector>();
         }
         
-        var blueberryColPiece = new BuildPiece(_collectorBundle, "BMC_BlueberryCollector");
-        blueberryColPiece.Crafting.Set(CraftingTable.Workbench);
-        blueberryColPiece.Category.Set(_category);
-        blueberryColPiece.RequiredItems.Add("SurtlingCore", 5, true);
-        blueberryColPiece.RequiredItems.Add("Stone", 10, true);
-        blueberryColPiece.RequiredItems.Add("Blueberries", 5, true);
-        blueberryColPiece.SpecialProperties = new SpecialProperties
+        var blueberryPiece = new BuildPiece(_collectorBundle, "BMC_BlueberryCollector");
+        blueberryPiece.Crafting.Set(CraftingTable.Workbench);
+        blueberryPiece.Category.Set(_category);
+        blueberryPiece.RequiredItems.Add("SurtlingCore", 5, true);
+        blueberryPiece.RequiredItems.Add("Stone", 10, true);
+        blueberryPiece.RequiredItems.Add("Blueberries", 5, true);
+        blueberryPiece.SpecialProperties = new SpecialProperties
         {
             AdminOnly = false,
             NoConfig = false
         };
-        if (!blueberryColPiece.Prefab.GetComponent<Collector>())
+        if (!blueberryPiece.Prefab.GetComponent<Collector>())
         {
-            blueberryColPiece.Prefab.AddComponent<Collector>();
+            blueberryPiece.Prefab.AddComponent<Collector>();
         }
         
         var mushroomPiece = new BuildPiece(_collectorBundle, "BMC_MushroomCollector");
@@ -255,7 +255,7 @@ public static class SetupPrefabs
     /// <summary>
     /// Same setup for the cloudberry piece, which produces Cloudberry.
     /// </summary>
-    public static void SetCloudberry(ZNetScene zNetScene)
+    public static void SetCloudberryCollector(ZNetScene zNetScene)
     {
         if (!Helper.ZNetSceneAwake())
         {
