@@ -136,9 +136,9 @@ namespace FloraCollector.Function
 
             for (int i = 0; i < level; i++)
             {
-                Vector2 spawnPos = UnityEngine.Random.insideUnitCircle * 0.5f;
+                Vector2 offset = UnityEngine.Random.insideUnitCircle * 0.5f;
 
-                Vector3 pos = m_spawnPoint.position + new Vector3(spawnPos.x, 0.25f * i, spawnPos.y);
+                Vector3 pos = m_spawnPoint.position + new Vector3(offset.x, 0.25f * i, offset.y);
                 UnityEngine.Object.Instantiate<ItemDrop>(m_productItem, pos, Quaternion.identity);
             }
 
@@ -207,8 +207,8 @@ namespace FloraCollector.Function
                     // progress yields one unit and the timer starts again at 0 rather than at 700.
                     if (timer > m_secPerUnit)
                     {
-                        int p = (int)(timer / m_secPerUnit);
-                        IncreaseLevel(p);
+                        int units = (int)(timer / m_secPerUnit);
+                        IncreaseLevel(units);
                         timer = 0f;
                     }
 
@@ -253,10 +253,10 @@ namespace FloraCollector.Function
 
             // The value is cast to int before dividing, so seconds are truncated; 725.9 s left
             // shows as 12:05.
-            int left = Mathf.FloorToInt((int)timeLeft / 60);
-            int right = Mathf.FloorToInt((int)timeLeft % 60);
+            int minutes = Mathf.FloorToInt((int)timeLeft / 60);
+            int seconds = Mathf.FloorToInt((int)timeLeft % 60);
             
-            r = $"[ {left:00}:{right:00} ]";
+            r = $"[ {minutes:00}:{seconds:00} ]";
             
             return r;
         }
