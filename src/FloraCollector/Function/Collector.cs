@@ -253,8 +253,8 @@ namespace FloraCollector.Function
 
             // The value is cast to int before dividing, so seconds are truncated; 725.9 s left
             // shows as 12:05.
-            int minutes = Mathf.FloorToInt((int)timeLeft / 60);
-            int seconds = Mathf.FloorToInt((int)timeLeft % 60);
+            int minutes = (int)timeLeft / 60;
+            int seconds = (int)timeLeft % 60;
             
             r = $"[ {minutes:00}:{seconds:00} ]";
             
