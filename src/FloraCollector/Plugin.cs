@@ -124,8 +124,7 @@ public class Plugin : BaseUnityPlugin
         // loaded.
         SetupPrefabs.Init();
         
-        Assembly assembly = Assembly.GetExecutingAssembly();
-        _harmony.PatchAll(assembly);
+        _harmony.PatchAll(Assembly.GetExecutingAssembly());
 
         ConfigWatcher();
     }
