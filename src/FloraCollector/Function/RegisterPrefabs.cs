@@ -57,9 +57,8 @@ namespace FloraCollector.Function
             if (!Helper.ZNetSceneAwake())
                 return;
 
-            // The variable name does not matter; only the asset name string selects the prefab.
-            var PlaceBlueberryCollector = PrefabsSetup._collectorBundle.LoadAsset<GameObject>("bmc_sfx_build_hammer_stone");
-            Helper.AddGameObject(_zNetScene, PlaceBlueberryCollector);
+            var bmc_sfx_build_hammer_stone = PrefabsSetup._collectorBundle.LoadAsset<GameObject>("bmc_sfx_build_hammer_stone");
+            Helper.AddGameObject(_zNetScene, bmc_sfx_build_hammer_stone);
 
             var bmc_sfx_rock_destroyed = PrefabsSetup._collectorBundle.LoadAsset<GameObject>("bmc_sfx_rock_destroyed");
             Helper.AddGameObject(_zNetScene, bmc_sfx_rock_destroyed);
